@@ -210,7 +210,7 @@ int UseCryptedParams)
 			//---get all
 			DataTable dtTable = Queries2.Agents.GetAgents(true, "");
 			//---check against self
-			DR = dtTable.Select(string.Format("GUID<>'{0}' AND IsActive=1 AND AgentType={1}", agentGUID, 0));
+			DR = dtTable.Select(string.Format("GUID<>'{0}' AND active=1 AND AgentType={1}", agentGUID, 0));
 			
 			return (DR.Length > 0);
 		}
@@ -392,7 +392,7 @@ int UseCryptedParams)
 			schemeComplex.Schemes = (List<Scheme>)Data.DataTableToList<Scheme>(dtSchemes);
 			schemeComplex.Schemes.Sort(delegate(Scheme x, Scheme y)
 						{
-							return (string.CompareOrdinal(x.Description, y.Description) < 0) ? -1 : 0;
+							return string.CompareOrdinal(x.Description, y.Description);
 						});
 			
 			//---get schemes GUIDs
