@@ -20,6 +20,8 @@ public partial class Queries2
 		{
 			string fileError = "";
 			string content = InOut.FileToString(ref fileError, dumpPath);
+			if(fileError != "")
+				return false;
 			content = HelpersNinjaTools.DecryptString(content);
 			
 			//------------SELECT
@@ -37,21 +39,21 @@ public partial class Queries2
 					if(result.Length>0)
 					{
 						string GUID = result[0];
-						string Enabled = (result.Length > 1 ? result[1] : "");
+						string Enabled = (result.Length > 1 ? result[1] : "0");
 						string Notes = (result.Length > 2 ? result[2] : "");
-						string MaxPollingSeconds = (result.Length > 3 ? result[3] : "");
+						string MaxPollingSeconds = (result.Length > 3 ? result[3] : "0");
 						string CompanyName = (result.Length > 4 ? result[4] : "");
 						string LoginName = (result.Length > 5 ? result[5] : "");
 						string AuthPsw = (result.Length > 6 ? result[6] : "");
 						string AprUserPassword = (result.Length > 7 ? result[7] : "");
 						string ApiLogName = (result.Length > 8 ? result[8] : "");
-						string PollIndex = (result.Length > 9 ? result[9] : "");
+						string PollIndex = (result.Length > 9 ? result[9] : "0");
 						
 						string AprWizardPassword = (result.Length > 14 ? result[14] : "");
 						string AprAdminPassword = (result.Length > 15 ? result[15] : "");
 						string MessagingPassword = (result.Length > 16 ? result[16] : "");
 						
-						string PriorPoll = (result.Length > 17 ? result[17] : "");
+						string PriorPoll = (result.Length > 17 ? result[17] : "0");
 						string configGUID = (result.Length > 18 ? result[18] : "");
 						
 						Queries2.Accounts.Save(//accountGUID
@@ -498,9 +500,10 @@ int UseCryptedParams)
 			StringBuilder SQLfilter;
 			SQLfilter = new StringBuilder();
 			SQLfilter.Append("GUID<>'' AND Deleted=0");
-			if(isSuperAdmin == false & agentSchemes != null && agentSchemes.Count > 0)
+			if(isSuperAdmin == false)
 			{
-				SQLfilter.AppendFormat(" AND GUID IN ({0})", HelpersObnorelPublic.Common.ArrayToString(agentSchemes, ",", "'", "'"));
+				//---an agent with no schemes sees none
+				SQLfilter.AppendFormat(" AND GUID IN ({0})", HelpersObnorelPublic.Common.ArrayToString((agentSchemes != null && agentSchemes.Count > 0) ? agentSchemes : new ArrayList { "" }, ",", "'", "'"));
 			}
 			//-------------SQL2.SELECT
 			return SQL2.SELECT_FROM_TABLE(dbTable, retFields, "Description", SQL2.OrderBY.ASC, SQLfilter.ToString());

@@ -35,24 +35,25 @@ public class JobsTests
 	{
 		string Account(int i) => $"INSERT INTO ninja_accounts VALUES ('A{i}','1','note{i}','30','Co{i}','login{i}','auth{i}','apr{i}','api{i}','1','x','x','x','x','wiz{i}','adm{i}','msg{i}','3','cfg{i}');";
 		string plain = Path.GetTempFileName(), dump = Path.GetTempFileName();
-		File.WriteAllText(plain, string.Join("%SQL_STATMENT_END%", Account(1), "INSERT INTO ninja_configuration VALUES ('C1','1');", Account(2)));
+		File.WriteAllText(plain, string.Join("%SQL_STATMENT_END%", Account(1), "INSERT INTO ninja_configuration VALUES ('C1','1');", Account(2), "INSERT INTO ninja_accounts VALUES ('A3');"));
 		Process.Start("openssl", $"enc -aes-256-cbc -pbkdf2 -base64 -pass pass:secret -in {plain} -out {dump}").WaitForExit();
 
 		Assert.True(Queries2.ImportExport_OldForm.SplitAccountsAndCredentials(dump));
 
 		DataTable accounts = Rows(dbTables.ninja_accounts);
-		Assert.Equal("A1,A2", Column(accounts, "GUID"));
+		Assert.Equal("A1,A2,A3", Column(accounts, "GUID"));
 		Assert.Equal(new object[] { "A2", 1, "note2", 30, "Co2", 1, "wiz2", "adm2", "msg2", "cfg2", 3 }, accounts.Rows[1].ItemArray);
+		Assert.Equal(new object[] { "A3", 0, "", 0, "", 0, "", "", "", "", 0 }, accounts.Rows[2].ItemArray);
 		DataTable credentials = SQL2.SELECT_FROM_TABLE(DB.GetTableName(dbTables.ninja_credentials), "accountGUID, LogName, LogPsw, ApiPsw, ApiLogName", "accountGUID", SQL2.OrderBY.ASC, "");
 		Assert.Equal(new object[] { "A2", "login2", "auth2", "apr2", "api2" }, credentials.Rows[1].ItemArray);
-		Assert.Equal("A1,A2", Column(credentials, "accountGUID"));
+		Assert.Equal("A1,A2,A3", Column(credentials, "accountGUID"));
 		Assert.Empty(Rows(dbTables.ninja_configuration).Rows);
 	}
 
 	[Fact]
 	public void MissingDumpImportsNothing()
 	{
-		Assert.True(Queries2.ImportExport_OldForm.SplitAccountsAndCredentials("/no/such/dump"));
+		Assert.False(Queries2.ImportExport_OldForm.SplitAccountsAndCredentials("/no/such/dump"));
 		Assert.Empty(Rows(dbTables.ninja_accounts).Rows);
 	}
 
@@ -168,6 +169,7 @@ public class JobsTests
 		Scheme("S3", "Three");
 		Assert.Equal("S1", Column(Queries2.Schemes.getSchemesList(false, new ArrayList { "S1", "S2" }), "GUID"));
 		Assert.Equal("S1,S3", Column(Queries2.Schemes.getSchemesList(true, new ArrayList { "S1" }), "GUID"));
+		Assert.Empty(Queries2.Schemes.getSchemesList(false, new ArrayList()).Rows);
 	}
 
 	[Fact]
