@@ -25,7 +25,7 @@ public partial class Queries2
 			content = HelpersNinjaTools.DecryptString(content);
 			
 			//------------SELECT
-			foreach(string statment in Microsoft.VisualBasic.Strings.Split(content, "%SQL_STATMENT_END%", -1, Microsoft.VisualBasic.CompareMethod.Binary))
+			foreach(string statment in content.Split("%SQL_STATMENT_END%"))
 			{
 				if(statment != "" && statment.StartsWith("INSERT INTO ninja_accounts"))
 				{
@@ -34,7 +34,7 @@ public partial class Queries2
 					xQuery = xQuery.Substring(xQuery.IndexOf("VALUES ('") + "VALUES ('".Length);
 					xQuery = xQuery.Replace("');", "");
 					
-					string[] result = Microsoft.VisualBasic.Strings.Split(xQuery, "','", -1, Microsoft.VisualBasic.CompareMethod.Binary);
+					string[] result = xQuery.Split("','");
 					
 					if(result.Length>0)
 					{
@@ -355,7 +355,7 @@ int UseCryptedParams)
 			//---SQLFilter
 			ArrayList SQLFilter = new ArrayList();
 			//---isBrand
-			SQLFilter.Add(string.Format("isBrand={0}", Microsoft.VisualBasic.Interaction.IIf(isBrand, 1, 0)));
+			SQLFilter.Add(string.Format("isBrand={0}", isBrand ? 1 : 0));
 			//---Deleted
 			if(deletedSchemes)
 				SQLFilter.Add("Deleted=0");
