@@ -114,9 +114,7 @@ public partial class Queries2
 		{
 			string TABNAME = DB.GetTableName(dbTables.ninja_configuration);
 			string CONDIZ = "active=1 AND Deleted=0";
-			DataRow retValue = SQL2.SELECT_ROW_FROM_TABLE(TABNAME, CONDIZ, true);
-			
-			return retValue;
+			return SQL2.SELECT_ROW_FROM_TABLE(TABNAME, CONDIZ, true);
 		}
 		
 		
@@ -167,7 +165,7 @@ int UseCryptedParams)
 		{
 			string CONDIZ;
 			//---select
-			CONDIZ = string.Format("Deleted=0 AND isSuperAdmin=0");
+			CONDIZ = "Deleted=0 AND isSuperAdmin=0";
 			//---get data
 			DataTable dtTable = SQL2.SELECT_FROM_TABLE(tableName, "GUID, Firstname, Lastname", "Lastname", SQL2.OrderBY.ASC, CONDIZ);
 			//---set single field for name
@@ -185,8 +183,7 @@ int UseCryptedParams)
 		
 		public static DataRow GetAgent(string agentGUID)
 		{
-			DataRow retValue = Queries2.Common.GetDataRow(dbTables.ninja_agents, agentGUID);
-			return retValue;
+			return Queries2.Common.GetDataRow(dbTables.ninja_agents, agentGUID);
 		}
 		
 		public static DataRow GetAgent(string loginName, string loginPsw)
@@ -219,8 +216,6 @@ int UseCryptedParams)
 		
 		public static bool IsUsedLoginName(string agentGUID, string loginName)
 		{
-			//---init retVal
-			bool retVal = false;
 			//---generate query
 			string SQLfilter = "SELECT COUNT(*) FROM " + tableName;
 			SQLfilter += " WHERE LoginName='" + (loginName ?? "").Replace("'", "''") + "'";
@@ -228,10 +223,8 @@ int UseCryptedParams)
 			{
 				SQLfilter += " AND GUID<>'" + agentGUID.Replace("'", "''") + "'";
 			}
-			//---get retVal
-			retVal = Convert.ToInt32(SQL2.GetScalar(SQLfilter)) > 0;
 			//---return
-			return retVal;
+			return Convert.ToInt32(SQL2.GetScalar(SQLfilter)) > 0;
 		}
 		
 		public static bool Save(string agentGUID, 
@@ -391,7 +384,7 @@ int UseCryptedParams)
 			DataTable dtSchemes = SQL2.SELECT_FROM_TABLE(db_schemes, HelpersObnorelPublic.Common.ArrayToString(SQLFilter, " AND "));
 			
 			SchemeComplex schemeComplex = new SchemeComplex();
-			schemeComplex.Schemes = (List<Scheme>)Data.DataTableToList<Scheme>(dtSchemes);
+			schemeComplex.Schemes = Data.DataTableToList<Scheme>(dtSchemes);
 			schemeComplex.Schemes.Sort(delegate(Scheme x, Scheme y)
 						{
 							return string.CompareOrdinal(x.Description, y.Description);
@@ -415,7 +408,7 @@ int UseCryptedParams)
 				SQLFilter.Add(string.Format("params LIKE '%\\n{0}%'", "\\CompilerValue\\AlternativeSetup".Replace("\\", "\\\\\\\\")));
 				
 				DataTable dtParamsLight = SQL2.SELECT_FROM_TABLE(db_params, HelpersObnorelPublic.Common.ArrayToString(SQLFilter, " AND "));
-				List<Params> paramsLight = (List<Params>)Data.DataTableToList<Params>(dtParamsLight);
+				List<Params> paramsLight = Data.DataTableToList<Params>(dtParamsLight);
 				
 				foreach(Params classParams in paramsLight)
 				{
