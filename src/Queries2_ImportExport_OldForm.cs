@@ -217,14 +217,14 @@ int UseCryptedParams)
 		public static bool IsUsedLoginName(string agentGUID, string loginName)
 		{
 			//---generate query
-			string SQLfilter = "SELECT COUNT(*) FROM " + tableName;
-			SQLfilter += " WHERE LoginName='" + (loginName ?? "").Replace("'", "''") + "'";
+			string SQLquery = "SELECT COUNT(*) FROM " + tableName;
+			SQLquery += " WHERE LoginName='" + (loginName ?? "").Replace("'", "''") + "'";
 			if((agentGUID ?? "") != "")
 			{
-				SQLfilter += " AND GUID<>'" + agentGUID.Replace("'", "''") + "'";
+				SQLquery += " AND GUID<>'" + agentGUID.Replace("'", "''") + "'";
 			}
 			//---return
-			return Convert.ToInt32(SQL2.GetScalar(SQLfilter)) > 0;
+			return Convert.ToInt32(SQL2.GetScalar(SQLquery)) > 0;
 		}
 		
 		public static bool Save(string agentGUID, 
@@ -427,18 +427,18 @@ int UseCryptedParams)
 			//---heap: add polls
 			schemeComplex.Polls = Converts.EnumToGeneric(typeof(Polls), true);
 			HelpersObnorelPublic.Structures.Enumm oldPoll = schemeComplex.Polls.Find(delegate(HelpersObnorelPublic.Structures.Enumm x) {
-				return (x.Value == 2);	//only old poll
+				return (x.Value == (int)Polls.OldPoll);	//only old poll
 			});
 			if(oldPoll != null)
 				schemeComplex.Polls.Remove(oldPoll);
 			
 			//---heap: add Brands
 			schemeComplex.Brands = new List<HelpersObnorelPublic.Structures.Enumm>();
-			foreach(LicBrand licenseShort in licenseBrands.FindAll(delegate(LicBrand x) {
+			foreach(LicBrand licenseBrand in licenseBrands.FindAll(delegate(LicBrand x) {
 					return x.Enabled;
 				}))
 			{
-				schemeComplex.Brands.Add(new HelpersObnorelPublic.Structures.Enumm { Name = licenseShort.BrandName, Value = licenseShort.BrandID });
+				schemeComplex.Brands.Add(new HelpersObnorelPublic.Structures.Enumm { Name = licenseBrand.BrandName, Value = licenseBrand.BrandID });
 			}
 			
 			//---heap: add fetch url sequences
