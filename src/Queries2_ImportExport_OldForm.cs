@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Text;
-using System.Net.Mail;
 using System.Collections;
 using System.Collections.Generic;
 using HelpersObnorelPublic;
